@@ -1,8 +1,7 @@
 using System;
-using Microsoft.Phone.Scheduler;
 using System.IO.IsolatedStorage;
 using System.Linq;
-using BRARIBEX.Debug.Log;
+using HTC.Debug.Log;
 
 namespace EvroVo
 {

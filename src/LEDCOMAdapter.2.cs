@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using BRARIBEX.Debug.Log;
+using HTC.Debug.Log;
 
 namespace EvroVo
 {

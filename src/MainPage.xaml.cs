@@ -5,15 +5,13 @@ using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Ink;
 using System.Windows.Media.Animation;
 
 using Microsoft.Phone.Shell;
 using HTC.Shell.Registry;
 using HTC.BubbleHint;
-using Navigator;
-using LEDCOMAdapter;
+using WigetInterface = EvroVo.Navigator.WigetInterface;
+using LEDLevel = EvroVo.LEDCOMAdapter.LEDLevel;
 
 
 
@@ -76,7 +74,7 @@ namespace EvroVo
                 return null;
             }
         }
-        private Navigator.Navigator NavController
+        private Navigator NavController
         {
             get
             {
