@@ -25,6 +25,7 @@ namespace EvroVo
             InitializeComponent();
 
             this.Loaded += new RoutedEventHandler(OnLoaded);
+            Application.Current.Exit += HandleOnExit;
         }
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
