@@ -22,5 +22,39 @@ namespace EvroVo.Tests
                 Assert.DoesNotContain("BubbleHint", phone.Play("show"));
             }
         }
+
+        [Fact]
+        public void PowerButtonStepsTheLevelOnTheLedAndTheScreen()
+        {
+            using (PhoneRun phone = new PhoneRun())
+            {
+                Assert.Equal("LED: low\n", phone.Start());
+                string[][] steps =
+                {
+                    new[] { "LED: off\nLED: mid\n", "Mid", "Disabled" },
+                    new[] { "LED: off\nLED: high\n", "Hi", "Disabled" },
+                    new[] { "LED: off\n", "None", "Enabled" },
+                    new[] { "LED: low\n", "Low", "Disabled" },
+                };
+                foreach (string[] step in steps)
+                {
+                    Assert.Equal(step[0], phone.Play("tap btn_Power_button_comp"));
+                    string screen = phone.Play("show");
+                    Assert.Equal(step[1], PhoneRun.LevelShown(screen));
+                    Assert.Contains("idle detection: " + step[2] + "\n", screen);
+                    Assert.DoesNotContain("BubbleHint", screen);
+                }
+            }
+        }
+
+        [Fact]
+        public void RegistryDefaultLevelPicksTheStartLevel()
+        {
+            using (PhoneRun phone = new PhoneRun("2"))
+            {
+                Assert.Equal("LED: mid\n", phone.Start());
+                Assert.Equal("Mid", PhoneRun.LevelShown(phone.Play("show")));
+            }
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using PhoneHost;
 using Xunit;
 
@@ -35,24 +36,39 @@ namespace EvroVo.Tests
             get { return m_log.ToString(); }
         }
 
-        internal string Start()
+        // The names of the light level images on a screen that `show` printed.
+        internal static string LevelShown(string screen)
+        {
+            return string.Join(",", screen.Split('\n').Where(line => line == "  None" || line == "  Low" || line == "  Mid" || line == "  Hi").Select(line => line.Trim()));
+        }
+
+        internal string Printed(Action action)
         {
             int mark = m_output.GetStringBuilder().Length;
-            m_phone = new Phone();
-            m_phone.Start();
-            m_running = true;
+            action();
             return m_output.ToString().Substring(mark);
+        }
+
+        internal string Start()
+        {
+            return Printed(() =>
+            {
+                m_phone = new Phone();
+                m_phone.Start();
+                m_running = true;
+            });
         }
 
         internal string Play(params string[] commands)
         {
-            int mark = m_output.GetStringBuilder().Length;
-            foreach (string command in commands)
+            return Printed(() =>
             {
-                Assert.True(m_running, "the app closed before: " + command);
-                m_running = m_phone.Command(command);
-            }
-            return m_output.ToString().Substring(mark);
+                foreach (string command in commands)
+                {
+                    Assert.True(m_running, "the app closed before: " + command);
+                    m_running = m_phone.Command(command);
+                }
+            });
         }
 
         public void Dispose()

@@ -1,0 +1,50 @@
+using System;
+using System.Windows.Media.Animation;
+using Xunit;
+
+namespace EvroVo.Tests
+{
+    public class LightRulesTests
+    {
+        [Theory]
+        [InlineData("0", "", "None")]
+        [InlineData("7", "LED: low\n", "Low")]
+        public void DefaultLevelZeroStaysOffAndOutOfRangeGivesLow(string defaultLevel, string led, string image)
+        {
+            using (PhoneRun phone = new PhoneRun(defaultLevel))
+            {
+                Assert.Equal(led, phone.Start());
+                Assert.Equal(image, PhoneRun.LevelShown(phone.Play("show")));
+            }
+        }
+
+        [Fact]
+        public void LedControllerSwitchesOffBetweenTwoLitLevelsAndLeavesTheLevelItHas()
+        {
+            using (PhoneRun run = new PhoneRun())
+            {
+                LEDFlashController controller = new LEDFlashController(null);
+                Assert.Equal("LED: low\n", run.Printed(() => controller.SetLEDState(LEDCOMAdapter.LEDLevel.CURRENT_LOW_VALUE)));
+                Assert.Equal("LED: off\nLED: high\n", run.Printed(() => controller.SetLEDState(LEDCOMAdapter.LEDLevel.CURRENT_HIGH_VALUE)));
+                Assert.Equal("", run.Printed(() => Assert.True(controller.SetLEDState(LEDCOMAdapter.LEDLevel.CURRENT_HIGH_VALUE))));
+                Assert.Equal("LED: off\n", run.Printed(() => controller.SetLEDState(LEDCOMAdapter.LEDLevel.CURRENT_OFF_VALUE)));
+            }
+        }
+
+        [Fact]
+        public void StoryboardMarkersKeepTheFirstOfTwoEqualNamesAndSkipTokensWithoutOneEqualsSign()
+        {
+            Storyboard board = new Storyboard();
+            Markers.SetMarkers(board, "A=0, A=500,B=1000 C D=1=2");
+            StoryboardWrapper wrapper = new StoryboardWrapper();
+            wrapper.Init(board);
+
+            wrapper.Play("A", "B");
+            Assert.Equal(TimeSpan.FromMilliseconds(1000), board.Duration.TimeSpan);
+            wrapper.Play("A", "D");
+            Assert.Equal(TimeSpan.FromMilliseconds(1000), board.Duration.TimeSpan);
+            wrapper.Play("B", "A");
+            Assert.Equal(TimeSpan.Zero, board.Duration.TimeSpan);
+        }
+    }
+}
