@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows;
 using EvroVo;
 using Xunit;
 
@@ -45,6 +46,56 @@ namespace EvroVo.Tests
 
             Pattern endless = new Pattern(MainPage.FLASHLIGHTMENU.MENUITEM_AUTOFLASH, Converter.LoadPeriodicalEffect(""));
             Assert.All(Enumerable.Range(0, 1000), i => Assert.True(endless.MoveNext()));
+        }
+
+        [Fact]
+        public void EffectCenterPlaysOnlyARegisteredEffect()
+        {
+            using (PhoneRun phone = new PhoneRun())
+            {
+                phone.Start();
+                EffectCenter center = ((App)Application.Current).m_EccController;
+                Assert.False(center.Play());
+
+                center.CurrentEffectMode = MainPage.FLASHLIGHTMENU.MENUITEM_AUTOFLASH;
+                center.CurrentEffectMode = MainPage.FLASHLIGHTMENU.MENUITEM_SOUNDSWITCH;
+                Assert.Equal(MainPage.FLASHLIGHTMENU.MENUITEM_LAST, center.CurrentEffectMode);
+                Assert.False(center.Play());
+                Assert.False(center.IsPlaying);
+            }
+        }
+
+        [Fact]
+        public void EffectStepsAtTheDefaultValueAreLitAtTheDefaultLevel()
+        {
+            using (PhoneRun phone = new PhoneRun())
+            {
+                phone.Start();
+                EffectCenter center = ((App)Application.Current).m_EccController;
+                center.DefaultLevel = LEDCOMAdapter.LEDLevel.CURRENT_MEDIUM_VALUE;
+                center.CurrentEffectMode = MainPage.FLASHLIGHTMENU.MENUITEM_AUTOFLASH;
+                Assert.Equal("LED: off\nLED: mid\n", phone.Printed(() => Assert.True(center.Play())));
+            }
+        }
+
+        [Fact]
+        public void StopStartsThePatternOver()
+        {
+            using (PhoneRun phone = new PhoneRun())
+            {
+                phone.Start();
+                EffectCenter center = ((App)Application.Current).m_EccController;
+                center.CurrentEffectMode = MainPage.FLASHLIGHTMENU.MENUITEM_SOSFLASH;
+                for (int i = 0; i < 6; i++)
+                {
+                    center.Play();
+                }
+                Assert.Equal(1500, center.CurrentPattern.Current.Duration.TotalMilliseconds);
+
+                center.Stop();
+                Assert.False(center.IsPlaying);
+                Assert.Equal(500, center.CurrentPattern.Current.Duration.TotalMilliseconds);
+            }
         }
     }
 }

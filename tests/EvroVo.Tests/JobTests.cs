@@ -56,5 +56,71 @@ namespace EvroVo.Tests
                 Assert.Equal("Mid", PhoneRun.LevelShown(phone.Play("show")));
             }
         }
+
+        [Fact]
+        public void AutoFlashBlinksHalfSecondsAtHighWhenTheLightWasOff()
+        {
+            using (PhoneRun phone = new PhoneRun("0"))
+            {
+                phone.Start();
+                Assert.Equal("LED: high\n", phone.Play("menu 1"));
+                string screen = phone.Play("show");
+                Assert.Contains("  Mode_Text: ON\n", screen);
+                Assert.Contains("menu 0: ON\nmenu 1: ON (disabled)\nmenu 2: ON\nmenu 3: OFF\nmenu 4: About\n", screen);
+                Assert.Equal("", phone.Play("wait 0.4"));
+                Assert.Equal("LED: off\n", phone.Play("wait 0.1"));
+                Assert.Equal("LED: high\nLED: off\n", phone.Play("wait 1"));
+            }
+        }
+
+        [Fact]
+        public void SosPlaysItsSequenceAtTheCurrentLevel()
+        {
+            using (PhoneRun phone = new PhoneRun())
+            {
+                phone.Start();
+                Assert.Equal("", phone.Play("menu 2"));
+                Assert.Equal("LED: off\nLED: low\nLED: off\nLED: low\nLED: off\n", phone.Play("wait 2.5"));
+                Assert.Equal("", phone.Play("wait 1.4"));
+                Assert.Equal("LED: low\n", phone.Play("wait 0.1"));
+                Assert.Contains("menu 2: ON (disabled)\n", phone.Play("show"));
+            }
+        }
+
+        [Fact]
+        public void NormalStopsAnEffectAtASteadyLightAndThePowerButtonStopsItWithTheLightOff()
+        {
+            using (PhoneRun phone = new PhoneRun())
+            {
+                phone.Start();
+                phone.Play("menu 1", "menu 0", "menu 2", "wait 0.5");
+                Assert.Equal("LED: low\n", phone.Play("menu 0"));
+                Assert.Equal("", phone.Play("wait 2"));
+                string screen = phone.Play("show");
+                Assert.DoesNotContain("Mode_Text", screen);
+                Assert.Contains("menu 0: ON (disabled)\nmenu 1: ON\nmenu 2: ON\nmenu 3: OFF\nmenu 4: About\n", screen);
+
+                phone.Play("menu 1", "wait 0.5");
+                Assert.EndsWith("LED: off\n", phone.Play("tap btn_Power_button_comp"));
+                Assert.Equal("", phone.Play("wait 2"));
+                Assert.Equal("None", PhoneRun.LevelShown(phone.Play("show")));
+            }
+        }
+
+        [Fact]
+        public void SoundChoiceSwitchesTheItemTextAndIsReadAtTheNextStart()
+        {
+            using (PhoneRun phone = new PhoneRun())
+            {
+                phone.Start();
+                phone.Play("menu 3");
+                Assert.Contains("menu 3: ON\n", phone.Play("show"));
+                phone.Play("back");
+                phone.Start();
+                Assert.Contains("menu 3: ON\n", phone.Play("show"));
+                phone.Play("menu 3");
+                Assert.Contains("menu 3: OFF\n", phone.Play("show"));
+            }
+        }
     }
 }
