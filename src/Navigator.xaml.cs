@@ -73,7 +73,7 @@ namespace EvroVo
         
         public bool NavigateAboutBox()
         {
-            bool bRet = NavigationService.Navigate(new Uri("/AboutBox.xaml", UriKind.Relative));
+            bool bRet = NavigationService.Navigate(new Uri("/GarraTro/AboutBox.xaml", UriKind.Relative));
             return bRet;
         }
 

@@ -36,12 +36,12 @@ namespace BRARIBEX.VersionInfo
 
         public void SetVersion(string version)
         {
-            m_version.Text = "Version " + version;
+            m_version.Text = version;
         }
 
         public void SetBuildNumber(string build)
         {
-            m_buildNumber.Text = "Build " + build;
+            m_buildNumber.Text = build;
         }
 
         public void SetCopyRight(int from, int to)

@@ -97,5 +97,19 @@ namespace EvroVo.Tests
                 Assert.Equal(500, center.CurrentPattern.Current.Duration.TotalMilliseconds);
             }
         }
+
+        [Fact]
+        public void BackFromTheBrowserIsAnsweredOncePerVisit()
+        {
+            using (PhoneRun phone = new PhoneRun())
+            {
+                phone.Start();
+                App app = (App)Application.Current;
+                app.HandleOpenBrowser();
+                app.HandleOpenBrowser();
+                Assert.True(App.HandleBackFromBrowser());
+                Assert.False(App.HandleBackFromBrowser());
+            }
+        }
     }
 }

@@ -122,5 +122,32 @@ namespace EvroVo.Tests
                 Assert.Contains("menu 3: OFF\n", phone.Play("show"));
             }
         }
+
+        [Fact]
+        public void AboutShowsTheTitleVersionBuildAndCopyrightAndBackReturns()
+        {
+            using (PhoneRun phone = new PhoneRun())
+            {
+                phone.Start();
+                phone.Play("menu 4");
+                Assert.Equal("page /GarraTro/AboutBox.xaml\n  ProgramName: Flashlight\n  Version: 1.0\n  BuildNumber: 0.0\n"
+                    + "  CopyRight: Copyright (c) 2005-2010\n  SupportLink: Technical support\nidle detection: Disabled\n", phone.Play("show"));
+                phone.Play("back");
+                Assert.StartsWith("page /Navigator.xaml\n", phone.Play("show"));
+            }
+        }
+
+        [Fact]
+        public void SupportLinkOpensTheBrowserWithTheLightOffAndComingBackRelightsIt()
+        {
+            using (PhoneRun phone = new PhoneRun("3"))
+            {
+                phone.Start();
+                phone.Play("menu 4");
+                Assert.Equal("LED: off\nbrowser: http://localhost/support\n", phone.Play("tap SupportLink"));
+                Assert.Equal("LED: high\n", phone.Play("back"));
+                Assert.StartsWith("page /GarraTro/AboutBox.xaml\n", phone.Play("show"));
+            }
+        }
     }
 }
