@@ -149,5 +149,65 @@ namespace EvroVo.Tests
                 Assert.StartsWith("page /GarraTro/AboutBox.xaml\n", phone.Play("show"));
             }
         }
+
+        [Fact]
+        public void DeviceWithoutAUsableLedShowsTheNotCompatibleBubbleAndNoMenu()
+        {
+            using (PhoneRun phone = new PhoneRun(null, "2"))
+            {
+                Assert.Equal("", phone.Start());
+                string screen = phone.Play("show");
+                Assert.Contains("  DisableMask\n  BubbleHint: This feature is not compatible with your device\n", screen);
+                Assert.DoesNotContain("menu ", screen);
+                Assert.Equal("no menu is shown\n", phone.Play("menu 0"));
+            }
+        }
+
+        [Fact]
+        public void LightTimesOutAfterTenMinutesLit()
+        {
+            using (PhoneRun phone = new PhoneRun())
+            {
+                phone.Start();
+                Assert.Equal("", phone.Play("wait 599.9"));
+                Assert.Equal("LED: off\n", phone.Play("wait 0.1"));
+                string screen = phone.Play("show");
+                Assert.Equal("None", PhoneRun.LevelShown(screen));
+                Assert.Contains("menu 0: ON (disabled)\nmenu 1: ON\nmenu 2: ON\nmenu 3: OFF\nmenu 4: About\nidle detection: Enabled\n", screen);
+            }
+        }
+
+        [Fact]
+        public void LeavingStopsTheEffectWithTheLightOffAndComingBackRelightsTheLevel()
+        {
+            using (PhoneRun phone = new PhoneRun())
+            {
+                phone.Start();
+                phone.Play("menu 1", "wait 0.5");
+                Assert.Equal("start screen\nLED: low\nLED: off\n", phone.Play("start"));
+                Assert.Equal("", phone.Play("wait 5"));
+                Assert.Equal("LED: low\n", phone.Play("return"));
+                Assert.Contains("menu 0: ON (disabled)\nmenu 1: ON\n", phone.Play("show"));
+
+                Assert.Equal("LED: off\n", phone.Play("lock"));
+                Assert.Contains("idle detection: Enabled\n", phone.Play("show"));
+                Assert.Equal("LED: low\n", phone.Play("unlock"));
+                Assert.Contains("idle detection: Disabled\n", phone.Play("show"));
+            }
+        }
+
+        [Fact]
+        public void BackStopsTheEffectTurnsTheLightOffAndClosesTheApp()
+        {
+            using (PhoneRun phone = new PhoneRun())
+            {
+                phone.Start();
+                phone.Play("menu 1");
+                Assert.EndsWith("LED: off\nthe app closed\n", phone.Play("back"));
+                Assert.Contains("Application_Closing", phone.Log);
+                Assert.Contains("[App]::App_OnExit - ", phone.Log);
+                Assert.DoesNotContain("Failed to DeInit HTC Registry", phone.Log);
+            }
+        }
     }
 }

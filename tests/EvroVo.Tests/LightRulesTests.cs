@@ -46,5 +46,30 @@ namespace EvroVo.Tests
             wrapper.Play("B", "A");
             Assert.Equal(TimeSpan.Zero, board.Duration.TimeSpan);
         }
+
+        [Theory]
+        [InlineData("0", false)]
+        [InlineData("1", true)]
+        [InlineData("2", false)]
+        [InlineData("3", true)]
+        [InlineData("4", false)]
+        public void OnlyAnLedAloneOrWithXenonIsCompatible(string hardwareType, bool compatible)
+        {
+            using (new PhoneRun(null, hardwareType))
+            {
+                Assert.Equal(compatible, new LEDCOMAdapter().IsLEDCompatible);
+            }
+        }
+
+        [Fact]
+        public void DispatchTimerRefusesANewPeriodWhileRunningAndExtendLeavesItStopped()
+        {
+            ClsDispatchTimer timer = new ClsDispatchTimer((sender, e) => { }, TimeSpan.FromSeconds(1));
+            timer.Start();
+            Assert.True(timer.IsCounting);
+            Assert.False(timer.SetPeriod(TimeSpan.FromSeconds(2)));
+            Assert.True(timer.Extend(TimeSpan.FromSeconds(2)));
+            Assert.False(timer.IsCounting);
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 namespace EvroVo.Tests
@@ -15,6 +16,24 @@ namespace EvroVo.Tests
                 Assert.False(settings.QueryBubbleHintSetting());
                 Assert.False(settings.QueryIntSetting("LEDCompatible", out value));
                 Assert.Equal(0, value);
+            }
+        }
+
+        [Fact]
+        public void OnlyAPositiveLedProbeIsKept()
+        {
+            using (PhoneRun phone = new PhoneRun(null, "0"))
+            {
+                phone.Start();
+                Assert.Contains("BubbleHint: This feature is not compatible", phone.Play("show", "back"));
+
+                Environment.SetEnvironmentVariable("LED_HW_TYPE", "1");
+                phone.Start();
+                Assert.Contains("menu 4: About\n", phone.Play("show", "back"));
+
+                Environment.SetEnvironmentVariable("LED_HW_TYPE", "0");
+                phone.Start();
+                Assert.Contains("menu 4: About\n", phone.Play("show"));
             }
         }
     }
