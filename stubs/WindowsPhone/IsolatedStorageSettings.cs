@@ -43,7 +43,6 @@ namespace System.IO.IsolatedStorage
 
         public object this[string key]
         {
-            get { return m_values[key]; }
             set { m_values[key] = value; }
         }
 

@@ -92,7 +92,7 @@ namespace Microsoft.Phone.Controls
             {
                 if (null != NavigationFailed)
                 {
-                    NavigationFailed(this, new NavigationFailedEventArgs(source));
+                    NavigationFailed(this, new NavigationFailedEventArgs());
                 }
                 return false;
             }
