@@ -131,14 +131,15 @@ namespace PhoneHost
                     Console.WriteLine("the app closed");
                     return false;
                 case "start":
-                case "return":
-                    if ("start" == verb && onScreen)
+                    if (onScreen)
                     {
                         m_away = true;
                         Console.WriteLine("start screen");
                         PhoneApplicationService.Current.RaiseDeactivated();
                     }
-                    else if ("return" == verb && !onScreen)
+                    break;
+                case "return":
+                    if (!onScreen)
                     {
                         ComeBack();
                     }
