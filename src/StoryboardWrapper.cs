@@ -61,24 +61,26 @@ namespace EvroVo
         }
 
         /// <summary>
-        /// Starts, then seeks to the "from" marker; the "to" marker sets Duration, which is
-        /// measured from the storyboard start, e.g. from=500,to=2000 plays 500 to 2000 ms. Unknown
-        /// names are ignored.
+        /// The "to" marker sets Duration on the stopped storyboard, measured from the storyboard
+        /// start; it then starts and seeks to the "from" marker, e.g. from=500,to=2000 plays 500 to
+        /// 2000 ms. Unknown names are ignored.
         /// </summary>
         public void Play(string from, string to)
         {
-            this.m_Storyboard.Begin();
+            this.m_Storyboard.Stop();
 
             int nPos = 0;
-            if (m_MainMarkers.TryGetValue(from, out nPos))
-            {
-                this.m_Storyboard.Seek(new TimeSpan(0, 0, 0, 0, nPos));
-            }
-
             if (m_MainMarkers.TryGetValue(to, out nPos))
             {
 
                 this.m_Storyboard.Duration = new TimeSpan(0, 0, 0, 0, nPos);
+            }
+
+            this.m_Storyboard.Begin();
+
+            if (m_MainMarkers.TryGetValue(from, out nPos))
+            {
+                this.m_Storyboard.Seek(new TimeSpan(0, 0, 0, 0, nPos));
             }
         }
 

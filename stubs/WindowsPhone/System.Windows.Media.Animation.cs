@@ -1,6 +1,7 @@
 // Stand-in of Silverlight's storyboards, with no drawing: a begun Storyboard is Active until the dispatcher
-// next runs; then, for each of its animations, the last key frame at or before its Duration is set on the
-// target, the storyboard fills and Completed is raised. No value precedence between animation and code.
+// next runs; then, for each of its animations, the last key frame at or before the Duration it had when begun
+// is set on the target, the storyboard fills and Completed is raised. No value precedence between animation
+// and code.
 using System.Collections.ObjectModel;
 using System.Reflection;
 using System.Windows.Markup;
@@ -66,6 +67,7 @@ namespace System.Windows.Media.Animation
 
         private ClockState m_state = ClockState.Stopped;
         private bool m_paused;
+        private Duration m_played;
 
         public Collection<Timeline> Children { get; } = new Collection<Timeline>();
 
@@ -83,6 +85,7 @@ namespace System.Windows.Media.Animation
         {
             m_state = ClockState.Active;
             m_paused = false;
+            m_played = Duration;
             PhoneClock.Queue(this);
         }
 
@@ -120,7 +123,7 @@ namespace System.Windows.Media.Animation
                 return;
             }
 
-            TimeSpan end = Duration.HasTimeSpan ? Duration.TimeSpan : TimeSpan.MaxValue;
+            TimeSpan end = m_played.HasTimeSpan ? m_played.TimeSpan : TimeSpan.MaxValue;
             foreach (ObjectAnimationUsingKeyFrames animation in Children)
             {
                 DiscreteObjectKeyFrame last = null;
