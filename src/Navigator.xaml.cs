@@ -48,8 +48,8 @@ namespace EvroVo
             if (this.m_page != null)
             {
                 ApplicationBar = this.m_page.m_ApplicationBar;
-                // The Back handler is added on every load, so repeated loads add it more than
-                // once.
+                // Removed first, so repeated loads leave the Back handler added once.
+                this.BackKeyPress -= m_page.HandleBackKeyPressed;
                 this.BackKeyPress += m_page.HandleBackKeyPressed;
                 this.Content = m_page;
                 m_page.OnLoaded(sender, e);

@@ -134,6 +134,8 @@ namespace EvroVo.Tests
                     + "  CopyRight: Copyright (c) 2005-2010\n  SupportLink: Technical support\nidle detection: Disabled\n", phone.Play("show"));
                 phone.Play("back");
                 Assert.StartsWith("page /Navigator.xaml\n", phone.Play("show"));
+                Assert.EndsWith("the app closed\n", phone.Play("back"));
+                Assert.Single(phone.Log.Split('\n'), line => line.Contains("[MainPage]::HandleBackKeyPressed"));
             }
         }
 
