@@ -28,6 +28,7 @@ namespace EvroVo
 
         public ClsDispatchTimer()
         {
+            m_timer = new DispatcherTimer();
             m_timerCbConnected = false;
 
         }

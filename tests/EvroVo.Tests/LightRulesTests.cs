@@ -70,6 +70,10 @@ namespace EvroVo.Tests
             Assert.False(timer.SetPeriod(TimeSpan.FromSeconds(2)));
             Assert.True(timer.Extend(TimeSpan.FromSeconds(2)));
             Assert.False(timer.IsCounting);
+
+            ClsDispatchTimer unconnected = new ClsDispatchTimer();
+            unconnected.Start();
+            Assert.False(unconnected.IsCounting);
         }
     }
 }
