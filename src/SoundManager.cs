@@ -62,6 +62,7 @@ namespace EvroVo
                 {
                     BtnClickEffectInst[i] = null;
                     BtnClickEffect[i] = SoundEffect.FromStream(stream);
+                    stream.Dispose();
 
                     if (BtnClickEffect[i] == null)
                     {
