@@ -27,11 +27,11 @@ namespace EvroVo
             offUnit.level = LEDCOMAdapter.LEDLevel.CURRENT_OFF_VALUE;
             offUnit.Duration = new TimeSpan(0, 0, 0, 0, 500);
 
-            List<LEDOP> SOSSeq = new List<LEDOP>();
-            SOSSeq.Add(onUnit);
-            SOSSeq.Add(offUnit);
+            List<LEDOP> PeriodSeq = new List<LEDOP>();
+            PeriodSeq.Add(onUnit);
+            PeriodSeq.Add(offUnit);
 
-            return SOSSeq;
+            return PeriodSeq;
         }
 
 
@@ -43,42 +43,42 @@ namespace EvroVo
         {
             LEDOP OnShortUnit, OffShortUnit, OffWhiteSpaceUnit, OffLongUnit, OnLongUnit;
 
-            OnShortUnit.level = LEDCOMAdapter.LEDLevel.CURRENT_OFF_VALUE;
-            OnShortUnit.Duration = new TimeSpan(0, 0, 0, 0, 500);
-
             OffShortUnit.level = LEDCOMAdapter.LEDLevel.CURRENT_OFF_VALUE;
-            OffShortUnit.Duration = new TimeSpan(0, 0, 0, 0, 1500);
+            OffShortUnit.Duration = new TimeSpan(0, 0, 0, 0, 500);
+
+            OffLongUnit.level = LEDCOMAdapter.LEDLevel.CURRENT_OFF_VALUE;
+            OffLongUnit.Duration = new TimeSpan(0, 0, 0, 0, 1500);
 
             OffWhiteSpaceUnit.level = LEDCOMAdapter.LEDLevel.CURRENT_OFF_VALUE;
             OffWhiteSpaceUnit.Duration = new TimeSpan(0, 0, 0, 0, 4000);
 
-            OnLongUnit.level = LEDCOMAdapter.LEDLevel.DEFAULT_VALUE;
-            OnLongUnit.Duration = new TimeSpan(0, 0, 0, 0, 500);
+            OnShortUnit.level = LEDCOMAdapter.LEDLevel.DEFAULT_VALUE;
+            OnShortUnit.Duration = new TimeSpan(0, 0, 0, 0, 500);
 
             List<LEDOP> SOSSeq = new List<LEDOP>();
 
-            OffLongUnit.level = LEDCOMAdapter.LEDLevel.DEFAULT_VALUE;
-            OffLongUnit.Duration = new TimeSpan(0, 0, 0, 0, 1500);
+            OnLongUnit.level = LEDCOMAdapter.LEDLevel.DEFAULT_VALUE;
+            OnLongUnit.Duration = new TimeSpan(0, 0, 0, 0, 1500);
 
-            SOSSeq.Add(OnLongUnit);
             SOSSeq.Add(OnShortUnit);
-            SOSSeq.Add(OnLongUnit);
+            SOSSeq.Add(OffShortUnit);
             SOSSeq.Add(OnShortUnit);
+            SOSSeq.Add(OffShortUnit);
+            SOSSeq.Add(OnShortUnit);
+            SOSSeq.Add(OffLongUnit);
+
             SOSSeq.Add(OnLongUnit);
             SOSSeq.Add(OffShortUnit);
-
-            SOSSeq.Add(OffLongUnit);
-            SOSSeq.Add(OnShortUnit);
-            SOSSeq.Add(OffLongUnit);
-            SOSSeq.Add(OnShortUnit);
-            SOSSeq.Add(OffLongUnit);
+            SOSSeq.Add(OnLongUnit);
             SOSSeq.Add(OffShortUnit);
+            SOSSeq.Add(OnLongUnit);
+            SOSSeq.Add(OffLongUnit);
 
-            SOSSeq.Add(OnLongUnit);
             SOSSeq.Add(OnShortUnit);
-            SOSSeq.Add(OnLongUnit);
+            SOSSeq.Add(OffShortUnit);
             SOSSeq.Add(OnShortUnit);
-            SOSSeq.Add(OnLongUnit);
+            SOSSeq.Add(OffShortUnit);
+            SOSSeq.Add(OnShortUnit);
             SOSSeq.Add(OffWhiteSpaceUnit);
 
             return SOSSeq;
