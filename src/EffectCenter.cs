@@ -21,11 +21,11 @@ namespace EvroVo
             onUnit.level = LEDCOMAdapter.LEDLevel.DEFAULT_VALUE;
             // One blink cycle is 500 ms lit followed by 500 ms dark, which gives a 1 s period that
             // repeats.
-            onUnit.Duration = new TimeSpan(0, 0, 0, 0, 500);
+            onUnit.Duration = new TimeSpan(0, 0, 0, 0, EffectCenter.AutoFlashPeriod);
 
             LEDOP offUnit;
             offUnit.level = LEDCOMAdapter.LEDLevel.CURRENT_OFF_VALUE;
-            offUnit.Duration = new TimeSpan(0, 0, 0, 0, 500);
+            offUnit.Duration = new TimeSpan(0, 0, 0, 0, EffectCenter.AutoFlashPeriod);
 
             List<LEDOP> PeriodSeq = new List<LEDOP>();
             PeriodSeq.Add(onUnit);
@@ -251,7 +251,7 @@ namespace EvroVo
 
     public class EffectCenter
     {
-        private const int AutoFlashPeriod = 500;
+        internal const int AutoFlashPeriod = 500;
 
 
         private Navigator.WigetInterface WigetInterface

@@ -23,7 +23,7 @@ namespace EvroVo
         /// Ten minutes; the off timer is created with this period and extended by it when the level
         /// changes.
         /// </summary>
-        private TimeSpan LEDTimeOutPeriod = new TimeSpan(0, 10, 0);
+        private TimeSpan LEDTimeOutPeriod = new TimeSpan(0, DEFAULTTIMEOUT.DEF_TIMEOUT_IN_MIN, 0);
 
         private bool m_bApplyHardwareProcted = true;
 

@@ -285,7 +285,7 @@ namespace EvroVo
 
             // The cast to int turns large uint values negative, so both bounds reject anything
             // outside 0..3.
-            if ((int)iDefaultLevel < 0 || (int)iDefaultLevel > 3)
+            if ((int)iDefaultLevel < 0 || (int)iDefaultLevel > (int)LEDLevel.CURRENT_HIGH_VALUE)
             {
                 iDefaultLevel = DEF_LED_LEVEL;
             }
@@ -526,7 +526,7 @@ namespace EvroVo
                     // Any mode setting require LED ON at HIGH level
                     if (cur_level == 0)
                     {
-                        cur_level = 3;
+                        cur_level = (int)LEDLevel.CURRENT_HIGH_VALUE;
                         ShowFlashLightOffState(false, cur_level);
                         bool bSetOn = ECController.SetLEDState((LEDLevel)cur_level);
                         if (bSetOn == false)
