@@ -172,8 +172,7 @@ namespace EvroVo
         {
             get
             {
-                LEDOP o = Sequence[CurrentOPIdx];
-                return o;
+                return Sequence[CurrentOPIdx];
             }
         }
 

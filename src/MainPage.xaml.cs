@@ -676,8 +676,7 @@ namespace EvroVo
             if (item == null)
                 return;
 
-            bool bSound = SoundManager.IsEnableSound; 
-            SoundManager.IsEnableSound = !bSound; 
+            SoundManager.IsEnableSound = !SoundManager.IsEnableSound; 
 
             if (ISSManager != null)
             { 

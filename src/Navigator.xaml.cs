@@ -73,8 +73,7 @@ namespace EvroVo
         
         public bool NavigateAboutBox()
         {
-            bool bRet = NavigationService.Navigate(new Uri("/GarraTro/AboutBox.xaml", UriKind.Relative));
-            return bRet;
+            return NavigationService.Navigate(new Uri("/GarraTro/AboutBox.xaml", UriKind.Relative));
         }
 
 
