@@ -568,14 +568,12 @@ namespace EvroVo
                 DebugUtil.Error("[LEDFlashController]::DisableAutoFlashMode Reset failed");
                 return;
             }
-            // Despite its name, `on` is true when the light is off; it is passed as bShow to show
-            // the off state.
-            bool on = (cur_level == 0);
+            bool bOff = (cur_level == 0);
 
             DebugUtil.Info("[MainPage]::DisableAutoFlashMode Reset Theme after stop timer");
             // Show the light off state
-            ShowFlashLightOffState(on, cur_level);
-            DebugUtil.Info("[MainPage]::DisableAutoFlashMode Disable Auto Flag : " + cur_level.ToString() + ", on:" + on.ToString());
+            ShowFlashLightOffState(bOff, cur_level);
+            DebugUtil.Info("[MainPage]::DisableAutoFlashMode Disable Auto Flag : " + cur_level.ToString() + ", off:" + bOff.ToString());
         }
 
         #region Applicaiton Bar option related
